@@ -1,0 +1,11 @@
+namespace HandleRegistry.Example {
+    using System;
+
+    public static class Program {
+        public static void Main() {
+            // A Session needs msi.dll, and the actions never read it.
+            Console.WriteLine(CustomActions.WriteSharedCountLogBeforeRemoveExistingProducts(null));
+            Console.WriteLine(CustomActions.WriteSharedCountLogAfterRemoveExistingProducts(null));
+        }
+    }
+}
