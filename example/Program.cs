@@ -3,7 +3,7 @@ namespace HandleRegistry.Example {
 
     public static class Program {
         public static void Main() {
-            // A Session needs msi.dll, and the actions never read it.
+            // The Session is null: one needs msi.dll, and the actions never read it.
             Console.WriteLine(CustomActions.WriteSharedCountLogBeforeRemoveExistingProducts(null));
             Console.WriteLine(CustomActions.WriteSharedCountLogAfterRemoveExistingProducts(null));
         }
